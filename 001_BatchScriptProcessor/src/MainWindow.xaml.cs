@@ -167,6 +167,7 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 
             Program.Log("Set scriptwindow settings");
             scriptwindow = Host.Child as FastColoredTextBox;
+			scriptwindow.TextChanged += ScriptWindow_TextChanged;
 			scriptwindow.ShowFoldingLines = false;
 			scriptwindow.ShowLineNumbers = true;
 
@@ -572,7 +573,7 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 		}
 		else if (Path.GetExtension(filename) == ".xml")
 		{
-			XDocument doc = XDocument.Load(filename);
+			var doc = XDocument.Load(filename).Root;
 			Settings.ScriptFilename = doc.Element("Script").Value;
             Settings.MaxTime = Convert.ToInt32(doc.Element("MaxTime").Value);
 			Settings.AlarmTime = Convert.ToInt32(doc.Element("AlarmTime").Value);
@@ -1129,7 +1130,7 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 
     private void FilenameHeaderMouseUp(object sender, MouseButtonEventArgs e)
     {
-		FilenameHeaderMenu.IsOpen = true;
+		((ContextMenu)FilesList.Resources["FilenameHeaderMenu"]).IsOpen = true;
 		// Marks the routed event handled so it stops bubbling once the menu is open.
 		e.Handled = true;
     }
