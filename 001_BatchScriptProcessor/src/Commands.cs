@@ -11,7 +11,7 @@ public class Commands
     private const int WM_CHAR = 0x0102;
 
     /// <summary>
-    /// Set while a run is going on, from the first drawing until the last.
+    /// Set from the start of a run until its last drawing is done or it is cancelled.
     /// </summary>
     private static Status? status;
     private static BSPFile? current;
