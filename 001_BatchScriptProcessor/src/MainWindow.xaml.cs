@@ -1074,6 +1074,9 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
                     return;
             }
         }
+        // A run from the Run Script button starts at once; only a scheduled run waits.
+        if (!InScheduled)
+            Settings.ScheduleToRunAt = null;
         // Only this path sets DoRunScript before closing; CloseWindow leaves it false.
         DoRunScript = true;
 
