@@ -9,11 +9,11 @@ namespace QuareLio {
 	public class Commands {
 		/// <summary>
 		/// Constructing RibbonTools finds, adds or defers the tab; the document and editor are not
-		/// used further.
+		/// used further, and there may be no document at all.
 		/// </summary>
 		private static void LoadRibbon() {
 			var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-			var Editor = doc.Editor;
+			var Editor = doc?.Editor;
 
 			RibbonTools app = new RibbonTools();
 		}
@@ -34,9 +34,10 @@ namespace QuareLio {
 		[CommandMethod("PridaLorShowRibbon")]
 		public static void PridaLorShowRibbon() {
 			RibbonTools app = new RibbonTools();
-			// Null when the ribbon does not yet exist and nothing is deferred.
+			// Null when the ribbon does not yet exist and nothing is deferred; a deferred tab has
+			// no RibbonControl until it is attached.
 			var t = app.HasTab();
-			if (t != null) {
+			if (t?.RibbonControl != null) {
 				t.RibbonControl.ActiveTab = t;
 			}
 		}

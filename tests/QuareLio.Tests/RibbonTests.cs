@@ -38,10 +38,21 @@ namespace QuareLio.Tests
         }
 
         [Fact]
+        public void LoadingWithNoDrawingOpenAddsTheTab()
+        {
+            AcadApp.DocumentManager = new DocumentCollection();
+            ComponentManager.Ribbon = new RibbonControl();
+            new Initialization().Initialize();
+
+            Assert.Equal("PridaLor", Assert.Single(ComponentManager.Ribbon.Tabs).Title);
+        }
+
+        [Fact]
         public void TabIsAttachedOnceWhenARibbonCommandEnds()
         {
             ComponentManager.Ribbon = null;
             new Initialization().Initialize();
+            Commands.PridaLorShowRibbon();
             doc.RaiseCommandEnded("LINE");
             ComponentManager.Ribbon = new RibbonControl();
             doc.RaiseCommandEnded("ZOOM");
