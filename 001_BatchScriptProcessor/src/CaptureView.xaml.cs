@@ -176,10 +176,10 @@ namespace BatchScriptProcessor
                 if (Program.InDebug)
                 {
                     this.scriptwindow.Bookmarks.Clear();
-                    // The bookmark marks the next line to run; Execute starts enabled only with
-                    // two or more lines.
+                    // The bookmark marks the next line to run; Execute starts enabled when there
+                    // is a line.
                     this.scriptwindow.Bookmarks.Add(0);
-                    this.CanExecute = scriptwindow.Lines.Count > 1;
+                    this.CanExecute = scriptwindow.Lines.Count > 0;
                 }
             }
             catch (Exception ex)
@@ -238,9 +238,11 @@ namespace BatchScriptProcessor
             }
             catch (Exception ex)
             {
-                // Ignore errors
+                // The edits stay here, and nothing is re-run.
+                System.Windows.MessageBox.Show($"Could not save the script.\r\n{ex.Message}", "Script Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                return;
             }
-            // Runs whether or not the save succeeded.
+            // Runs only once the save succeeded.
             AcadApp.DocumentManager.MdiActiveDocument.SendStringToExecute(rerun, true, false, false);
         }
 

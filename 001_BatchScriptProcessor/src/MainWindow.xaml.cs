@@ -501,8 +501,8 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 
 	private void LoadGroup(object sender, RoutedEventArgs e)
 	{
-		// A loaded list can replace the script file name, and for .json it rereads the script, so
-		// unsaved edits are offered for saving first.
+		// A loaded .json, .xml or .grp list replaces the script file name and rereads the script,
+		// so unsaved edits are offered for saving first.
 		if (!CheckScriptModified())
 			return;
 
@@ -570,6 +570,7 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 						Settings.Files.Add(file);
                 }
 			}
+			ReadScript();
 		}
 		else if (Path.GetExtension(filename) == ".xml")
 		{
@@ -591,6 +592,7 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
                 if (IsLicensed || Settings.Files.Count < 5)
 					Settings.Files.Add(bspfile);
 			}
+			ReadScript();
 		}
         else if (Path.GetExtension(filename) == ".json")
         {
@@ -661,8 +663,8 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 
             state.Files = Settings.Files.ToArray();
 			state.ScriptFilename = Settings.ScriptFilename;
-			state.ShowWhitespace = Settings.ShowWhitespace;
-			state.ShowEOL = Settings.ShowEOL;
+			state.ShowWhitespace = ShowWhitespace;
+			state.ShowEOL = ShowEOL;
 			state.AlarmTime = Settings.AlarmTime;
 			state.MaxTime = Settings.MaxTime;
 			state.WarnOfScriptDialogCommandReplacements = Settings.WarnOfScriptDialogCommandReplacements;
@@ -673,6 +675,7 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
         }
 		catch (Exception ex)
 		{
+			MessageBox.Show($"Could not save the list.\r\n{ex.Message}", "BSP State File Error", MessageBoxButton.OK, MessageBoxImage.Error);
 		}
 	}
 
@@ -788,11 +791,13 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
         IgnoreScriptChange = false;
     }
 
-    private void ReadScript()
+    private bool ReadScript()
     {
         // Loading is not an edit, so changes made while reading must not set ScriptModified. If
-        // the read fails, the previous text and ScriptModified stay as they were.
+        // the read fails, the previous text and ScriptModified stay as they were, and false is
+        // returned.
         IgnoreScriptChange = true;
+        var read = false;
         try
         {
             var text = File.ReadAllText(Settings.ScriptFilename);
@@ -804,7 +809,7 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
                 // Skips every CR and LF after the description line, blank lines included. For
                 // example ";DESCRIPTION:Purge\r\nPURGE" gives Description "Purge" and text
                 // "PURGE".
-                while (text[i] == '\r' || text[i] == '\n')
+                while (i < text.Length && (text[i] == '\r' || text[i] == '\n'))
                     i++;
                 text = text.Substring(i);
             }
@@ -812,9 +817,14 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
                 Description = "";
 			scriptwindow.Text = text;
 			ScriptModified = false;
+            read = true;
         }
-        catch (Exception ex) { }
+        catch (Exception ex)
+        {
+            MessageBox.Show($"Could not read the script.\r\n{ex.Message}", "Script Error", MessageBoxButton.OK, MessageBoxImage.Error);
+        }
         IgnoreScriptChange = false;
+        return read;
 	}
 
     /// <summary>
@@ -854,8 +864,12 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 		var result = dialog.ShowDialog();
 		if (!result.HasValue || !result.Value)
 			return;
+		// The editor keeps the previous script when the chosen one can't be read, so its name
+		// stays too.
+		var previous = Settings.ScriptFilename;
 		Settings.ScriptFilename = dialog.FileName;
-		ReadScript();
+		if (!ReadScript())
+			Settings.ScriptFilename = previous;
 	}
 
 	private void SaveScript(object sender, RoutedEventArgs e)
@@ -889,7 +903,10 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 					index.Description = Path.GetFileNameWithoutExtension(Settings.ScriptFilename);
 			}
         }
-		catch(Exception ex) {}
+		catch(Exception ex)
+		{
+			MessageBox.Show($"Could not save the script.\r\n{ex.Message}", "Script Error", MessageBoxButton.OK, MessageBoxImage.Error);
+		}
 	}
 
     private void SaveScriptAs(object sender, RoutedEventArgs e)
@@ -931,8 +948,10 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 		// Declining the save prompt keeps the current script text and file name.
 		if (!CheckScriptModified())
 			return;
+		var previous = Settings.ScriptFilename;
 		Settings.ScriptFilename = SelectedQuickScript.Filename;
-		ReadScript();
+		if (!ReadScript())
+			Settings.ScriptFilename = previous;
     }
 
     #region Controls Events
@@ -1056,7 +1075,7 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 					// example "-layer" passes and "layer" is reported. Each command is listed
 					// once, and the search resumes after the match, so "-plot" followed later by
 					// "plot" still reports "plot".
-					if (i != 0 && text[i-1] != '-')
+					if (i == 0 || text[i-1] != '-')
 						if (!found.Contains(cmd))
                     		found.Add(cmd);
 					index = i + cmd.Length;

@@ -125,10 +125,11 @@ public partial class VideoViewer : INotifyPropertyChanged
         ShowMedia      = true;
         InitializeComponent();
         // Polls the playback position every 250 ms. It is started only in MediaOpened, once the
-        // slider range is known.
+        // slider range is known, and stopped when the window closes.
         timer          = new DispatcherTimer();
         timer.Interval = TimeSpan.FromMilliseconds(250);
         timer.Tick    += timer_Tick;
+        Closed        += (s, e) => timer.Stop();
     }
 
     #endregion
