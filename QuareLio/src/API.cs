@@ -28,15 +28,15 @@ namespace QuareLio {
 			var btnimage16 = RibbonTools.ImageFromBuffer(image, 16);
 			var btnimage24 = RibbonTools.ImageFromBuffer(image, 24);
 
-			RibbonTools app = new RibbonTools();
+			RibbonTools tools = new RibbonTools();
 			// The "Apps" panel is reused if present so repeated calls share one panel.
-			var panel = app.HasPanel("Apps");
+			var panel = tools.HasPanel("Apps");
 			if (panel == null) {
-				panel = app.AddPanel("Apps");
+				panel = tools.AddPanel("Apps");
 			}
-			var button1 = app.AddButton(btnimage16, btnimage24, name, true,
+			var button = tools.AddButton(btnimage16, btnimage24, name, true,
 					System.Windows.Controls.Orientation.Horizontal, RibbonItemSize.Large, cmd);
-			app.AddButtonToPanel(panel, button1);
+			tools.AddButtonToPanel(panel, button);
 		}
 	}
 }

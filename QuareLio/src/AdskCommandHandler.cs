@@ -28,10 +28,10 @@ namespace QuareLio {
 
 		public void Execute(object parameter) {
 			// Get the parameter, this is the command button
-			var btn = ((parameter) as RibbonButton);
+			var btn = parameter as RibbonButton;
 			if (btn != null) {
 				// Get the parameter, this is the command button command string
-				var args = ((Autodesk.Windows.RibbonCommandItem)btn).CommandParameter.ToString();
+				var args = btn.CommandParameter.ToString();
 
 				// Get the Cancels required
 				var cancels = GetCancels();

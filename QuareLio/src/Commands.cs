@@ -8,22 +8,18 @@ using Autodesk.Windows;
 namespace QuareLio {
 	public class Commands {
 		/// <summary>
-		/// Constructing RibbonTools finds, adds or defers the tab; the document and editor are not
-		/// used further, and there may be no document at all.
+		/// Constructing RibbonTools finds, adds or defers the tab, whether or not a document is open.
 		/// </summary>
 		private static void LoadRibbon() {
-			var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-			var Editor = doc?.Editor;
-
-			RibbonTools app = new RibbonTools();
+			new RibbonTools();
 		}
 
 		[LispFunction("PridaLorLoadRibbon")]
 		public static ResultBuffer PridaLorLoadRibbon(ResultBuffer buf) {
 			LoadRibbon();
 
-			// Returns a ResultBuffer holding only type code 5019 to the Lisp caller.
-			return new ResultBuffer(new TypedValue(5019));
+			// Returns nil to the Lisp caller.
+			return new ResultBuffer(new TypedValue((int)LispDataType.Nil));
 		}
 
 		[CommandMethod("PridaLorLoadRibbon")]
@@ -33,10 +29,10 @@ namespace QuareLio {
 
 		[CommandMethod("PridaLorShowRibbon")]
 		public static void PridaLorShowRibbon() {
-			RibbonTools app = new RibbonTools();
+			RibbonTools tools = new RibbonTools();
 			// Null when the ribbon does not yet exist and nothing is deferred; a deferred tab has
 			// no RibbonControl until it is attached.
-			var t = app.HasTab();
+			var t = tools.HasTab();
 			if (t?.RibbonControl != null) {
 				t.RibbonControl.ActiveTab = t;
 			}

@@ -43,8 +43,7 @@ namespace QuareLio {
 			if (e.Name == "WSCURRENT") {
 				// Workspace has been changed, reload the PridaLor buttons
 				API api = new API();
-				var buttons = API.buttons;
-				foreach (Tuple<string,string,byte[]> btn in buttons) {
+				foreach (Tuple<string,string,byte[]> btn in API.buttons) {
 					api.AddButtonInternal(btn.Item1, btn.Item2, btn.Item3);
 				}
 			}

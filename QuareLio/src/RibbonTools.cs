@@ -73,8 +73,7 @@ namespace QuareLio {
 				if (Program.reactors.DeferredRibbon == null) {
 					return null;
 				}
-				var tab = Program.reactors.DeferredRibbon.tab;
-				return tab;
+				return Program.reactors.DeferredRibbon.tab;
 			}
 			var tabs = ribbon.Tabs;
 			foreach (var tab in tabs) {

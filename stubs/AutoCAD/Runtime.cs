@@ -21,6 +21,14 @@ namespace Autodesk.AutoCAD.Runtime
         Session = 0x200000,
     }
 
+    /// <summary>
+    /// Type codes of the values handed to and from Lisp.
+    /// </summary>
+    public enum LispDataType
+    {
+        Nil = 5019,
+    }
+
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public class CommandMethodAttribute : Attribute
     {
