@@ -138,7 +138,7 @@ namespace BatchScriptProcessor
             try
             {
                 var program = File.ReadAllText(this.Settings.ScriptFilename);
-                string[] lines = null; ;
+                string[] lines = null;
                 if (this.InDebug)
                 {
 
@@ -197,14 +197,14 @@ namespace BatchScriptProcessor
             switch (ch)
             {
                 case '\b':
-                    string text2 = scriptwindow.Text;
+                    string text = scriptwindow.Text;
 
-                    if (!string.IsNullOrEmpty(text2))
+                    if (!string.IsNullOrEmpty(text))
                     {
                         // Remove last character from current text
-                        text2 = text2.Substring(0, text2.Length - 1);
+                        text = text.Substring(0, text.Length - 1);
                         scriptwindow.ReadOnly = false;
-                        scriptwindow.Text = text2;
+                        scriptwindow.Text = text;
                         scriptwindow.ReadOnly = true;
                     }
                     break;
@@ -250,7 +250,7 @@ namespace BatchScriptProcessor
         {
             // CurrentLine stays below Lines.Count while Execute is enabled; blank lines send
             // nothing but still advance.
-            var command = scriptwindow.Lines[this.CurrentLine].Replace("\r", ""); ;
+            var command = scriptwindow.Lines[this.CurrentLine].Replace("\r", "");
 
             if (!string.IsNullOrEmpty(command))
             {

@@ -252,15 +252,15 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
             {
                 // When the saved script is a quick script, selecting it loads it through
                 // OnSelectedQuickScriptChanged. Otherwise it is read directly.
-                var index = QuickScripts.FirstOrDefault(qs => string.Compare(qs.Filename, Settings.ScriptFilename, true) == 0);
-                if (index == null)
+                var quickscript = QuickScripts.FirstOrDefault(qs => string.Compare(qs.Filename, Settings.ScriptFilename, true) == 0);
+                if (quickscript == null)
                 {
                     Program.Log("ReadScript");
 					ReadScript();
                 }
                 else
                 {
-					SelectedQuickScript = index;
+					SelectedQuickScript = quickscript;
                 }
             }
 
@@ -436,7 +436,7 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 		}
 	}
 	#endregion
-	#region Graph
+	#region Files To Process
 
 	/// <summary>
 	/// FilesToProcess holds the same BSPFile objects as Settings.Files, sorted for display. Call
@@ -524,27 +524,26 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 		{
 			using (var sr = new StreamReader(filename))
 			{
-				var magic = sr.ReadLine();
-				if (magic != "BatchScr V2 Script File" && magic != "BatchScr V2.6.5 Script File")
+				var line = sr.ReadLine();
+				if (line != "BatchScr V2 Script File" && line != "BatchScr V2.6.5 Script File")
 					return;
-				magic = sr.ReadLine();
-				Settings.ScriptFilename = magic;
-				magic = sr.ReadLine();
-				Settings.MaxTime = Convert.ToInt32(magic);
-				magic = sr.ReadLine();
-				Settings.AlarmTime = Convert.ToInt32(magic);
+				line = sr.ReadLine();
+				Settings.ScriptFilename = line;
+				line = sr.ReadLine();
+				Settings.MaxTime = Convert.ToInt32(line);
+				line = sr.ReadLine();
+				Settings.AlarmTime = Convert.ToInt32(line);
                 Settings.Files.Clear();
                 // Reading stops once ReadLine returns null. That null is skipped by the empty
                 // check before the loop test sees it.
-                while (magic != null)
+                while (line != null)
 				{
-					magic = sr.ReadLine();
-					if (string.IsNullOrEmpty(magic))
+					line = sr.ReadLine();
+					if (string.IsNullOrEmpty(line))
 						continue;
-					var type = magic.Substring(0, 5);
-                    var ch = magic.Substring(6);
+					var type = line.Substring(0, 5);
                     var file = new BSPFile();
-                    file.Filename = magic.Substring(6);
+                    file.Filename = line.Substring(6);
 					switch (type)
 					{
 						case "00000":
@@ -574,21 +573,19 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 		}
 		else if (Path.GetExtension(filename) == ".xml")
 		{
-			var doc = XDocument.Load(filename).Root;
-			Settings.ScriptFilename = doc.Element("Script").Value;
-            Settings.MaxTime = Convert.ToInt32(doc.Element("MaxTime").Value);
-			Settings.AlarmTime = Convert.ToInt32(doc.Element("AlarmTime").Value);
-            ShowWhitespace = Convert.ToBoolean(doc.Element("ShowWhitespace").Value);
-            ShowEOL = Convert.ToBoolean(doc.Element("ShowEOL").Value);
-            Settings.WarnOfScriptDialogCommandReplacements = Convert.ToBoolean(doc.Element("WarnDialogCmdReplacement").Value);
-            Settings.WarnOfScriptDialogCommands = Convert.ToBoolean(doc.Element("WarnDialogCommand").Value);
-            Settings.WarnOfScriptMissingSave = Convert.ToBoolean(doc.Element("WarnNoSave").Value);
+			var root = XDocument.Load(filename).Root;
+			Settings.ScriptFilename = root.Element("Script").Value;
+            Settings.MaxTime = Convert.ToInt32(root.Element("MaxTime").Value);
+			Settings.AlarmTime = Convert.ToInt32(root.Element("AlarmTime").Value);
+            ShowWhitespace = Convert.ToBoolean(root.Element("ShowWhitespace").Value);
+            ShowEOL = Convert.ToBoolean(root.Element("ShowEOL").Value);
+            Settings.WarnOfScriptDialogCommandReplacements = Convert.ToBoolean(root.Element("WarnDialogCmdReplacement").Value);
+            Settings.WarnOfScriptDialogCommands = Convert.ToBoolean(root.Element("WarnDialogCommand").Value);
+            Settings.WarnOfScriptMissingSave = Convert.ToBoolean(root.Element("WarnNoSave").Value);
 			Settings.Files.Clear();
-			foreach(var file in doc.Elements("File"))
+			foreach(var file in root.Elements("File"))
             {
-                var Filename = file.Value;
-				FileStatus Status = EnumHelper.Cast<FileStatus>(Convert.ToInt32(file.Attribute("Status").Value), FileStatus.ToDo);
-                var bspfile = new BSPFile { Filename = Filename, Status = Status };
+                var bspfile = new BSPFile { Filename = file.Value, Status = EnumHelper.Cast<FileStatus>(Convert.ToInt32(file.Attribute("Status").Value), FileStatus.ToDo) };
                 if (IsLicensed || Settings.Files.Count < 5)
 					Settings.Files.Add(bspfile);
 			}
@@ -895,12 +892,12 @@ public partial class MainWindow: MetroWindow, INotifyPropertyChanged
 			
             // Keeps the quick-script entry's description in step with the file, falling back to
             // the file name when empty.
-            var index = QuickScripts.FirstOrDefault(qs => string.Compare(qs.Filename, Settings.ScriptFilename, true) == 0);
-			if(index != null)
+            var quickscript = QuickScripts.FirstOrDefault(qs => string.Compare(qs.Filename, Settings.ScriptFilename, true) == 0);
+			if(quickscript != null)
 			{
-				index.Description = Description;
-				if (string.IsNullOrEmpty(index.Description))
-					index.Description = Path.GetFileNameWithoutExtension(Settings.ScriptFilename);
+				quickscript.Description = Description;
+				if (string.IsNullOrEmpty(quickscript.Description))
+					quickscript.Description = Path.GetFileNameWithoutExtension(Settings.ScriptFilename);
 			}
         }
 		catch(Exception ex)
